@@ -49,9 +49,9 @@ namespace UpdatePackage
             if (0 == hResult)
             {
                 // The result ends with a separator: "<common documents>\<name>\<version>\".
-                path.AppendFormat("\\{0}\\{1}\\", 
+                path.AppendFormat("{2}{0}{2}{1}{2}", 
                     UpdatePackage.Properties.UpdateWizardFormResources.strDefaultNcDirName, 
-                    UpdatePackage.Properties.UpdateWizardFormResources.strDefaultNcMajorMinorVersionString);
+                    UpdatePackage.Properties.UpdateWizardFormResources.strDefaultNcMajorMinorVersionString, Path.DirectorySeparatorChar);
                 m_AllUsersProfileDir = path.ToString();
             }
         }

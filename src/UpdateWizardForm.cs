@@ -438,7 +438,7 @@ namespace UpdatePackage
             {
                 // Any exception returns false without a message. Files copied before the exception
                 // stay in place.
-                Copy(Path.Combine(UpdateConfiguration.UpdateDirectory, @"_Temp_\UpdateFiles"), UpdateConfiguration.UpdateDirectory);
+                Copy(Path.Combine(UpdateConfiguration.UpdateDirectory, "_Temp_", "UpdateFiles"), UpdateConfiguration.UpdateDirectory);
             }
             catch
             {
@@ -742,14 +742,16 @@ namespace UpdatePackage
             if (UpdateConfiguration.CreateBackup)
             {
                 // Backup items are counted only when a backup is chosen, matching the steps
-                // CreateBackup reports.
+                // CreateBackup reports, including its step for creating a new backup folder.
                 m_FilesAndFoldersToProceed = m_FilesAndFoldersToProceed + UpdateConfiguration.alFilesToBackupFromNcInstallDir.Count;
                 m_FilesAndFoldersToProceed = m_FilesAndFoldersToProceed + UpdateConfiguration.alFilesToBackupFromNcConfigDir.Count;
+                if (!Directory.Exists(UpdateConfiguration.BackupDirectory))
+                    m_FilesAndFoldersToProceed++;
             }
 
             // Temporäres Verzeichnis "_Temp_" erstellen (wenn nicht existent)
 
-            string strStartUpdateDir = Path.Combine(UpdateConfiguration.UpdateDirectory, @"_Temp_\UpdateFiles");
+            string strStartUpdateDir = Path.Combine(UpdateConfiguration.UpdateDirectory, "_Temp_", "UpdateFiles");
 
             if (!Directory.Exists(strStartUpdateDir))
             {
@@ -772,7 +774,7 @@ namespace UpdatePackage
 
             try
             {
-                string strCompressedFile = Path.Combine(UpdateConfiguration.UpdateDirectory, @"_Temp_\UpdateFiles.exe");
+                string strCompressedFile = Path.Combine(UpdateConfiguration.UpdateDirectory, "_Temp_", "UpdateFiles.exe");
 
                 // FileMode.Create overwrites an extractor left over in _Temp_.
                 using (FileStream fs = new FileStream(strCompressedFile, FileMode.Create))
@@ -782,7 +784,7 @@ namespace UpdatePackage
                 }
 
                 Process UpdateFilesProcess = new Process();
-                UpdateFilesProcess.StartInfo.FileName = strCompressedFile;
+                UpdateFilesProcess.StartInfo.FileName = Path.GetFullPath(strCompressedFile);
                 // The embedded extractor is started through the shell with a hidden window, and
                 // its working directory is _Temp_ with a trailing separator. The update list below
                 // is built from _Temp_\UpdateFiles after it exits.
@@ -1019,7 +1021,8 @@ namespace UpdatePackage
                 return;
             }
 
-            // The progress maximum is the sum of backup items (only when a backup was chosen),
+            // The progress maximum is the sum of backup items (only when a backup was chosen, with one
+            // more for a new backup folder),
             // update items and NGen items. For example, 10 + 5 backup items, 122 update items and
             // 8 NGen items give 145.
             m_FilesAndFoldersToProceed = m_FilesAndFoldersToProceed + UpdateConfiguration.alNGenItems.Count;
@@ -1077,7 +1080,7 @@ namespace UpdatePackage
         /// </summary>
         private void UpdateRegistryKeys()
         {
-            string strSourceDir = Path.Combine(UpdateConfiguration.UpdateDirectory, @"_Temp_\");
+            string strSourceDir = Path.Combine(UpdateConfiguration.UpdateDirectory, "_Temp_");
             string strSourceFile = Path.Combine(strSourceDir, @"AllRegistryKeys.reg");
             Process regEditExec = default(Process);
 
