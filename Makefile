@@ -9,7 +9,7 @@ export MONO_IOMAP = all
 export PATH := $(CURDIR)/bin:$(PATH)
 XVFB = $(if $(DISPLAY),,xvfb-run -a -s "-screen 0 1024x768x24")
 
-all: $(LIBS:%=bin/lib%.so) bin/regedt32.exe bin/ngen.exe
+all: $(LIBS:%=bin/lib%.so) bin/regedt32.exe bin/ngen.exe bin/UpdatePackage.exe.config
 	xbuild /nologo /verbosity:quiet tests/UpdatePackage.Tests.csproj
 
 bin/lib%.so: stubs/%.c
@@ -17,6 +17,9 @@ bin/lib%.so: stubs/%.c
 
 bin/%.exe: stubs/%.cs
 	mkdir -p bin && mcs -nologo -out:$@ $<
+
+bin/UpdatePackage.exe.config: stubs/UpdatePackage.exe.config
+	mkdir -p bin && cp $< $@
 
 test: all
 	cd bin && $(XVFB) nunit-console -noshadow -nologo UpdatePackage.Tests.dll
