@@ -124,8 +124,8 @@ namespace UpdatePackage.Tests
       }
 
       /// <summary>A step that clicks one of the wizard's buttons (m_btnBack, m_btnNext, m_btnCancel).
-      /// The click is posted to the message loop, because the timer does not tick again while its
-      /// own handler waits in a message box that the click opens.</summary>
+      /// The click is posted to the message loop, so that a message box it opens is answered by
+      /// later ticks while this one has returned.</summary>
       public static Func<bool> Click(string button)
       {
          return () => { Wizard.BeginInvoke(new MethodInvoker(Control<Button>(Wizard, button).PerformClick)); return true; };

@@ -24,9 +24,9 @@ namespace UpdatePackage.Tests
          Registry.CurrentUser.DeleteSubKeyTree(SampleKey, false);
       }
 
-      /// <summary>Steps from the start page through the backup choice to Start Update, until the
-      /// finished message was answered; the steps given run on the backup page first.</summary>
-      private static Ui RunUpdate(Func<bool> onBackupPage, params Func<bool>[] afterwards)
+      /// <summary>Steps from the start page through the backup page, where onBackupPage runs, to
+      /// Start Update; the steps afterwards follow.</summary>
+      private static Ui RunUpdate(DialogResult[] answers, Func<bool> onBackupPage, params Func<bool>[] afterwards)
       {
          Func<bool>[] steps = {
             Ui.WaitForPage(0), Ui.Click("m_btnNext"), Ui.WaitForPage(1), Ui.Click("m_btnNext"), Ui.WaitForPage(2),
@@ -34,7 +34,7 @@ namespace UpdatePackage.Tests
          Func<bool>[] all = new Func<bool>[steps.Length + afterwards.Length];
          steps.CopyTo(all, 0);
          afterwards.CopyTo(all, steps.Length);
-         return Ui.RunWizard(new DialogResult[0], all);
+         return Ui.RunWizard(answers, all);
       }
 
       private static string Row(string label)
@@ -54,7 +54,7 @@ namespace UpdatePackage.Tests
          MakeInstallation("6.0.40");
          string[] rows = null;
          int[] progress = null;
-         Ui ui = RunUpdate(Ui.Do(() => { }),
+         Ui ui = RunUpdate(NoAnswers, Ui.Do(() => { }),
             Ui.WaitForMessages(1),
             Ui.Do(() =>
             {
@@ -113,7 +113,7 @@ namespace UpdatePackage.Tests
       {
          MakeInstallation("6.0.40");
          bool openWhileRunning = false;
-         RunUpdate(Ui.Do(() => { }),
+         RunUpdate(NoAnswers, Ui.Do(() => { }),
             Ui.Do(() => { Ui.Wizard.Close(); openWhileRunning = null != Ui.Wizard; }),
             Ui.WaitForMessages(1),
             Ui.Click("m_btnCancel"));
@@ -126,7 +126,7 @@ namespace UpdatePackage.Tests
          MakeInstallation("6.0.40");
          string row = null;
          int[] progress = null;
-         RunUpdate(Ui.Do(() => Ui.Control<CheckBox>(Ui.Field(Ui.Wizard, "m_CreateBackupPageUC"), "m_chkCreateBackup").Checked = false),
+         RunUpdate(NoAnswers, Ui.Do(() => Ui.Control<CheckBox>(Ui.Field(Ui.Wizard, "m_CreateBackupPageUC"), "m_chkCreateBackup").Checked = false),
             Ui.WaitForMessages(1),
             Ui.Do(() => { row = Row("m_lblCreatingBackup"); progress = Progress(); }),
             Ui.Click("m_btnCancel"));
@@ -147,9 +147,8 @@ namespace UpdatePackage.Tests
          Ui ui;
          try
          {
-            ui = Ui.RunWizard(new[] { DialogResult.No },
-               Ui.WaitForPage(0), Ui.Click("m_btnNext"), Ui.WaitForPage(1), Ui.Click("m_btnNext"), Ui.WaitForPage(2),
-               Ui.Click("m_btnNext"), Ui.WaitForPage(3), Ui.Click("m_btnNext"), Ui.WaitForMessages(1),
+            ui = RunUpdate(new[] { DialogResult.No }, Ui.Do(() => { }),
+               Ui.WaitForMessages(1),
                Ui.Do(() => buttons = new[] { Ui.Control<Button>(Ui.Wizard, "m_btnNext").Visible,
                                              Ui.Control<Button>(Ui.Wizard, "m_btnCancel").Enabled }),
                Ui.Click("m_btnCancel"));
@@ -172,7 +171,7 @@ namespace UpdatePackage.Tests
          // A file where the update brings a folder: the copy stage fails there.
          File.WriteAllText(Path.Combine(m_InstallDir, "Data"), "a file");
          string[] rows = null;
-         Ui ui = RunUpdate(Ui.Do(() => { }),
+         Ui ui = RunUpdate(NoAnswers, Ui.Do(() => { }),
             Ui.WaitForMessages(1),
             Ui.Do(() => rows = new[] { Row("m_lblCopyingNewFiles"), Row("m_lblFinalizingUpdate") }),
             Ui.Click("m_btnCancel"));
