@@ -2,10 +2,11 @@
 LIBS = shell32 mscoree user32 kernel32 advapi32
 # The shell32 stand-in's common documents folder (the wizard's configuration folder lies inside).
 COMMON_DOCUMENTS_DIR ?= $(HOME)/CommonDocuments
-# The wizard starts in this folder: its default installation folder is "LanteRa 6.0" inside it.
+# The wizard starts in this folder: its default installation folder (named in UpdateDirectoryPageUC) lies inside.
 RUN_DIR ?= $(CURDIR)
 export COMMON_DOCUMENTS_DIR
-export MONO_IOMAP = all
+# Maps the designer files' Windows font to one of the same width (stubs/fonts.conf).
+export FONTCONFIG_FILE = $(CURDIR)/stubs/fonts.conf
 export PATH := $(CURDIR)/bin:$(PATH)
 XVFB = $(if $(DISPLAY),,xvfb-run -a -s "-screen 0 1024x768x24")
 

@@ -13,7 +13,7 @@ namespace UpdatePackage.Tests
    using NUnit.Framework;
 
    /// <summary>Each test runs in a new working folder, so the directory page's default folder
-   /// ("LanteRa 6.0" there) and the shell32 stand-in's common documents folder are its own.</summary>
+   /// (the one UpdateDirectoryPageUC names, inside it) and the shell32 stand-in's common documents folder are its own.</summary>
    public abstract class WizardFixture
    {
       protected static readonly DialogResult[] NoAnswers = new DialogResult[0];
