@@ -1,4 +1,5 @@
 namespace UpdatePackage {
+    using System.ComponentModel;
     using System.Windows.Forms;
     using UpdatePackage.Properties;
 
@@ -17,7 +18,7 @@ namespace UpdatePackage {
         public BasePageUC() {
             this.InitializeComponent();
 
-            if ( !this.DesignMode ) {
+            if ( LicenseManager.UsageMode != LicenseUsageMode.Designtime ) {
                 this.m_picLogo.Image = UpdateWizardFormResources.LanteRaUpdate_Logo;
              
                 this.Visible = false;

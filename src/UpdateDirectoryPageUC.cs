@@ -200,7 +200,7 @@ namespace UpdatePackage
          this.m_lblDirectoryValue.Name = "m_lblDirectoryValue";
          this.m_lblDirectoryValue.Size = new System.Drawing.Size(395, 32);
          this.m_lblDirectoryValue.TabIndex = 2;
-         this.m_lblDirectoryValue.Text = "C:\\";
+         this.m_lblDirectoryValue.Text = "";
          // 
          // UpdateDirectoryPageUC
          // 
@@ -463,18 +463,18 @@ namespace UpdatePackage
          //// BUILD
          string sMainVersion_MinUpdate   = m_RegExVersionNumber.Match(UpdateConfiguration.MinimumVersion).Value;
          Version MinMainVersionUpdateDate = new Version(sMainVersion_MinUpdate);
-         // The installed build must be at least the build of MinimumVersion. For example, with
-         // minimum 6.0.38, an installed 6.0.30 is rejected and 6.0.40 passes.
-         if( fvi_Nc_BuildPartVersion < MinMainVersionUpdateDate.Build )
+         // The installed version must be at least MinimumVersion. For example, with minimum
+         // 6.0.38, an installed 6.0.30 is rejected and 6.0.40 or 6.1.10 passes.
+         if( new Version(fvi_Nc_MajorPartVersion, fvi_Nc_MinorPartVersion, fvi_Nc_BuildPartVersion) < new Version(MinMainVersionUpdateDate.Major, MinMainVersionUpdateDate.Minor, MinMainVersionUpdateDate.Build) )
          {
             m_picError.Visible = true;
             m_lblError.Visible = true;
             return false;
          }
-         // The update build must not be below the installed build, whatever the minor parts are.
-         // For example, installed 6.0.40 with update 6.0.45 passes, but installed 6.0.50 with
-         // update 6.1.10 is rejected here.
-         if( MainVersionUpdateDate.Build < fvi_Nc_BuildPartVersion )
+         // With equal minor parts, the update build must not be below the installed build. For
+         // example, installed 6.0.40 with update 6.0.45 passes, installed 6.0.50 with update
+         // 6.0.45 is rejected, and installed 6.0.50 with update 6.1.10 passes.
+         if( (MainVersionUpdateDate.Minor == fvi_Nc_MinorPartVersion) && (MainVersionUpdateDate.Build < fvi_Nc_BuildPartVersion) )
          {
             m_picError.Visible = true;
             m_lblError.Visible = true;
@@ -500,10 +500,10 @@ namespace UpdatePackage
                switch( LocalizationHelper.WizardLanguage )
                {
                   case WizardLanguageInfo.German:
-                     error = Properties.UpdateDirectoryPageResources.strNoDestinationDirDefined_de;
+                     error = Properties.UpdateDirectoryPageResources.strNoNcExeFileFound_de;
                      break;
                   default: // English
-                     error = Properties.UpdateDirectoryPageResources.strNoDestinationDirDefined_en;
+                     error = Properties.UpdateDirectoryPageResources.strNoNcExeFileFound_en;
                      break;
                }
                MessageBox.Show(error, Program.MsgBoxCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);

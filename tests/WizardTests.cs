@@ -278,6 +278,19 @@ namespace UpdatePackage.Tests
          Assert.AreEqual(string.Format(Ui.Text("UpdateDirectoryPageResources", message), "6.0.38"), error.Text);
       }
 
+      [TestCase("6.0.50", Description = "an older minor version with a newer build than the update")]
+      [TestCase("6.1.5", Description = "a newer minor version than the minimum version, with an older build")]
+      public void TheDirectoryPageComparesWholeVersionsForAnUpdateOfANewerMinorVersion(string version)
+      {
+         MakeInstallation(version);
+         bool nextEnabled = false;
+         Ui.RunWizard(NoAnswers,
+            Ui.WaitForPage(0), Ui.Do(() => UpdateConfiguration.UpdateVersion = "6.1.10"), Ui.Click("m_btnNext"), Ui.WaitForPage(1),
+            Ui.Do(() => nextEnabled = Ui.Control<Button>(Ui.Wizard, "m_btnNext").Enabled),
+            Ui.Click("m_btnCancel"));
+         Assert.IsTrue(nextEnabled);
+      }
+
       [Test]
       public void Job8_TheBackupPageProposesAFolderAndListsWhatToBackUp()
       {
