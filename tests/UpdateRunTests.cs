@@ -49,7 +49,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job9_StartUpdateUpdatesTheInstallation()
+      public void StartUpdateUpdatesTheInstallation()
       {
          MakeInstallation("6.0.40");
          string[] rows = null;
@@ -85,7 +85,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job10_MainRestartsTheSystemWhenTheUserAgrees()
+      public void MainRestartsTheSystemWhenTheUserAgrees()
       {
          // As a successful NGen stage leaves it.
          Globals.m_AskForSystemRestart = true;
@@ -109,7 +109,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job11_TheWindowCannotBeClosedWhileTheUpdateRuns()
+      public void TheWindowCannotBeClosedWhileTheUpdateRuns()
       {
          MakeInstallation("6.0.40");
          bool openWhileRunning = false;

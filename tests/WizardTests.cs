@@ -87,7 +87,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job1_MainOpensTheWizardOnTheStartPageInTheUiLanguage()
+      public void MainOpensTheWizardOnTheStartPageInTheUiLanguage()
       {
          Thread.CurrentThread.CurrentUICulture = new CultureInfo("de-DE");
          string caption = null;
@@ -101,7 +101,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job2_MainRefusesAUserWithoutAdminRights()
+      public void MainRefusesAUserWithoutAdminRights()
       {
          using( Form form = new Form() )
          {
@@ -124,7 +124,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job3_MainRefusesWhileTheApplicationRuns()
+      public void MainRefusesWhileTheApplicationRuns()
       {
          bool created;
          using( Mutex running = new Mutex(true, "Global\\LanteRa6App", out created) )
@@ -137,7 +137,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job4_TheStartPageShowsTheUpdatesDescription()
+      public void TheStartPageShowsTheUpdatesDescription()
       {
          string shown = null;
          Ui.RunWizard(NoAnswers,
@@ -153,7 +153,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job5_TheFlagsSwitchTheLanguageOfEveryPage()
+      public void TheFlagsSwitchTheLanguageOfEveryPage()
       {
          int raised = 0;
          List<string> texts = new List<string>();
@@ -187,7 +187,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job6_PrintingPrintsTheDescriptionOfTheCurrentLanguageWrappedWithinTheMargins()
+      public void PrintingPrintsTheDescriptionOfTheCurrentLanguageWrappedWithinTheMargins()
       {
          PageKeeper german = new PageKeeper();
          PageKeeper english = new PageKeeper();
@@ -225,7 +225,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job7_TheDirectoryPageAcceptsASuitableInstallation()
+      public void TheDirectoryPageAcceptsASuitableInstallation()
       {
          MakeInstallation("6.0.40");
          string[] shown = null;
@@ -292,7 +292,7 @@ namespace UpdatePackage.Tests
       }
 
       [Test]
-      public void Job8_TheBackupPageProposesAFolderAndListsWhatToBackUp()
+      public void TheBackupPageProposesAFolderAndListsWhatToBackUp()
       {
          MakeInstallation("6.0.40");
          bool[] nextEnabled = new bool[2];
