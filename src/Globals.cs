@@ -20,7 +20,7 @@ namespace UpdatePackage
             UInt32 val,
             StringBuilder path);
 
-        // Filled by DetectAllUserNcDir().
+        // Filled by DetectAllUsersNcDir().
         public static string m_AllUsersProfileDir = null;
         //------------------------------------------------------------------
         /// <summary>

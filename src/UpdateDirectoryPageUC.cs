@@ -349,8 +349,7 @@ namespace UpdatePackage
       /// <summary>Called to update the language of all labels.</summary>
       public void UpdateLanguage()
       {
-         WizardLanguageInfo lang = LocalizationHelper.WizardLanguage;
-         switch( lang )
+         switch( LocalizationHelper.WizardLanguage )
          {
             case WizardLanguageInfo.German:
                m_lblSelectDirectory.Text     = Properties.UpdateDirectoryPageResources.strSelectDirectory_de;
@@ -431,12 +430,12 @@ namespace UpdatePackage
          int fvi_Nc_MinorPartVersion = m_fviNcExe.ProductMinorPart;
          int fvi_Nc_BuildPartVersion = m_fviNcExe.ProductBuildPart;
          string sMainVersion_Update   = m_RegExVersionNumber.Match(UpdateConfiguration.UpdateVersion).Value;
-         Version MainVersionUpdateDate = new Version(sMainVersion_Update);
+         Version MainVersionUpdate = new Version(sMainVersion_Update);
          // On the first used digits we must be equal ...
-         if( MainVersionUpdateDate.Major != fvi_Nc_MajorPartVersion )
+         if( MainVersionUpdate.Major != fvi_Nc_MajorPartVersion )
          {
             // ... except that the new update is older than the version on the system.
-            if( MainVersionUpdateDate < new Version(m_fviNcExe.FileMajorPart, m_fviNcExe.FileMinorPart, m_fviNcExe.FileBuildPart) )
+            if( MainVersionUpdate < new Version(m_fviNcExe.FileMajorPart, m_fviNcExe.FileMinorPart, m_fviNcExe.FileBuildPart) )
             {
                switch( LocalizationHelper.WizardLanguage )
                {
@@ -454,7 +453,7 @@ namespace UpdatePackage
          }
          // The update minor may be equal to or higher than the installed minor. Update 6.1 on 6.0
          // passes, update 6.0 on 6.1 is rejected.
-         if( MainVersionUpdateDate.Minor < fvi_Nc_MinorPartVersion )
+         if( MainVersionUpdate.Minor < fvi_Nc_MinorPartVersion )
          {
             m_picError.Visible = true;
             m_lblError.Visible = true;
@@ -462,10 +461,10 @@ namespace UpdatePackage
          }
          //// BUILD
          string sMainVersion_MinUpdate   = m_RegExVersionNumber.Match(UpdateConfiguration.MinimumVersion).Value;
-         Version MinMainVersionUpdateDate = new Version(sMainVersion_MinUpdate);
+         Version MinMainVersionUpdate = new Version(sMainVersion_MinUpdate);
          // The installed version must be at least MinimumVersion. For example, with minimum
          // 6.0.38, an installed 6.0.30 is rejected and 6.0.40 or 6.1.10 passes.
-         if( new Version(fvi_Nc_MajorPartVersion, fvi_Nc_MinorPartVersion, fvi_Nc_BuildPartVersion) < new Version(MinMainVersionUpdateDate.Major, MinMainVersionUpdateDate.Minor, MinMainVersionUpdateDate.Build) )
+         if( new Version(fvi_Nc_MajorPartVersion, fvi_Nc_MinorPartVersion, fvi_Nc_BuildPartVersion) < new Version(MinMainVersionUpdate.Major, MinMainVersionUpdate.Minor, MinMainVersionUpdate.Build) )
          {
             m_picError.Visible = true;
             m_lblError.Visible = true;
@@ -474,7 +473,7 @@ namespace UpdatePackage
          // With equal minor parts, the update build must not be below the installed build. For
          // example, installed 6.0.40 with update 6.0.45 passes, installed 6.0.50 with update
          // 6.0.45 is rejected, and installed 6.0.50 with update 6.1.10 passes.
-         if( (MainVersionUpdateDate.Minor == fvi_Nc_MinorPartVersion) && (MainVersionUpdateDate.Build < fvi_Nc_BuildPartVersion) )
+         if( (MainVersionUpdate.Minor == fvi_Nc_MinorPartVersion) && (MainVersionUpdate.Build < fvi_Nc_BuildPartVersion) )
          {
             m_picError.Visible = true;
             m_lblError.Visible = true;

@@ -9,7 +9,7 @@ namespace UpdatePackage {
             
             if ( !this.DesignMode ) {
                 // Keeps the percentage label in step with every change of the bar's value.
-                this.m_pbarUpdateProgress.ValueChanged += this.m_pbarCustom_ValueChanged;
+                this.m_pbarUpdateProgress.ValueChanged += this.m_pbarUpdateProgress_ValueChanged;
             } 
 
         }
@@ -82,7 +82,7 @@ namespace UpdatePackage {
         /// The percentage is truncated, not rounded: Value 37 of Maximum 120 gives 30.83, shown as
         /// 30%.
         /// </summary>
-        private void m_pbarCustom_ValueChanged(object sender, EventArgs e) {
+        private void m_pbarUpdateProgress_ValueChanged(object sender, EventArgs e) {
             double percentage      = (double) this.m_pbarUpdateProgress.Value
                                      / (double) this.m_pbarUpdateProgress.Maximum * 100.0;
             this.m_lblUpdateProgressPercentage.Text = ((int) percentage) + "%";

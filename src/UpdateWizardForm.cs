@@ -474,7 +474,6 @@ namespace UpdatePackage
                 return false;
             }
 
-            string strSourceFile = string.Empty;
             string strDestFile = string.Empty;
             string strDestDir = string.Empty;
 
